@@ -1,0 +1,40 @@
+using UnityEngine;
+
+public partial class Touffe : MonoBehaviour
+{
+
+    // Start is called before the first frame update
+    void Start()
+    {
+        ImportantObject = GameObject.Find("GuyCube").transform;
+        ImportantObject2 = GameObject.Find("Roche").transform;
+        // Picks an index from 0 to Length-1; the end values are half as likely as the middle ones.
+        int tempTextureIndex = Mathf.RoundToInt(Random.value * (TouffeTextures.Length-1));
+        TouffeMesh.material.mainTexture = TouffeTextures[tempTextureIndex];
+    }
+
+    // Update is called once per frame
+    void Update()
+    {
+        if (on)
+        {
+            // Passing world up keeps the tuft upright while it turns toward the camera.
+            transform.LookAt(Camera.main.transform, new Vector3(0,1,0));
+            // Hides only when both guy and the rock are beyond AwakeDistance.
+            if(Vector3.Distance(transform.position, ImportantObject.position) > AwakeDistance && Vector3.Distance(transform.position, ImportantObject2.position) > AwakeDistance)
+            {
+                on = false;
+                TouffeMesh.enabled = false;
+            }
+        }
+        else
+        {
+            // Shows again when either one comes within AwakeDistance.
+            if(Vector3.Distance(transform.position, ImportantObject.position) < AwakeDistance || Vector3.Distance(transform.position, ImportantObject2.position) < AwakeDistance)
+            {
+                on = true;
+                TouffeMesh.enabled = true;
+            }
+        }
+    }
+}
