@@ -112,8 +112,9 @@ public class MoveAround : MonoBehaviour
 
     public virtual IEnumerator RegardeRoche()
     {
-        // Makes the running moveTo loop exit, then waits until it has cleared moving.
-        interrupt = true;
+        // Makes a running moveTo loop exit, then waits until it has cleared moving; with no walk
+        // under way, nothing is left set to stop the walk below.
+        interrupt = moving;
         while (moving)
             yield return new WaitForSeconds(0.1f);
 

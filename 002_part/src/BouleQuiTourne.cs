@@ -2,6 +2,8 @@ using UnityEngine;
 
 public partial class BouleQuiTourne : MonoBehaviour
 {
+    public float force;
+
     // Start is called before the first frame update
     void Start()
     {

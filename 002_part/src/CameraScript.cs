@@ -2,6 +2,10 @@ using UnityEngine;
 
 public partial class CameraScript : MonoBehaviour
 {
+    public float speed;
+    Vector3 RelativePosition;
+    public Transform guy;
+
     public CameraScript()
     {
         speed = 0.5f;

@@ -3,6 +3,13 @@ using UnityEngine.SceneManagement;
 
 public partial class MainManager : MonoBehaviour
 {
+    bool fadein = false;
+    bool fadeout = false;
+    bool finale = false;
+    public UnityEngine.UI.Graphic fader;
+    public Transform guy;
+    public Transform TitleObject;
+
     // Start is called before the first frame update
     void Start()
     {
@@ -42,6 +49,8 @@ public partial class MainManager : MonoBehaviour
             temp.position += new Vector3(0, -20, 10);
             finale = true;
             fadeout = true;
+            // The ball reads this to fade its sound with the scene.
+            guy.GetComponent<MoveAround>().FadingOutScene = true;
         }
 
         if(finale)

@@ -2,6 +2,13 @@ using UnityEngine;
 
 public partial class Sol : MonoBehaviour
 {
+    MeshFilter terrain;
+    bool generated = false;
+    public Transform roche;
+    public Transform guy;
+    Vector3[] Vertices;
+    public Transform touffe;
+
     // Start is called before the first frame update
     void Start()
     {

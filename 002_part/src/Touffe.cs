@@ -2,6 +2,12 @@ using UnityEngine;
 
 public partial class Touffe : MonoBehaviour
 {
+    Transform ImportantObject;
+    Transform ImportantObject2;
+    public Texture2D[] TouffeTextures;
+    public Renderer TouffeMesh;
+    bool on = true;
+    public float AwakeDistance;
 
     // Start is called before the first frame update
     void Start()
