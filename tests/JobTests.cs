@@ -16,6 +16,8 @@ public class JobTests
 
     static GameObject Get(string name) => GameObject.Find(name);
     static MoveAround Guy => Get("GuyCube").GetComponent<MoveAround>();
+    static ChangeSpriteOrientation Sprite => Get("GuySprite").GetComponent<ChangeSpriteOrientation>();
+    static T[] All<T>() where T : Component => UnityEngine.Object.FindObjectsOfType<T>();
     static Vector3 At(string name) => Get(name).transform.position;
     static void Put(string name, Vector3 position) => Get(name).transform.position = position;
 
@@ -54,7 +56,7 @@ public class JobTests
 
     static void RemoveGround()
     {
-        foreach (var sol in UnityEngine.Object.FindObjectsOfType<Sol>())
+        foreach (var sol in All<Sol>())
             UnityEngine.Object.Destroy(sol.gameObject);
         Engine.Step(1);
     }
@@ -201,7 +203,7 @@ public class JobTests
         Assert.True(ball.volume <= 0);
         Until(() => fader.color.a > 0.99f);
         Assert.Same(guy, Guy);
-        Assert.Single(UnityEngine.Object.FindObjectsOfType<Transform>(), t => t.name == "Title");
+        Assert.Single(All<Transform>(), t => t.name == "Title");
         Assert.InRange(Get("Main Camera").GetComponent<AudioSource>().volume, 0, 0.02f);
         Until(() => Guy != guy, 20);
         Near(new Vector3(0, 5, 0), At("GuyCube"), 0.5f);
@@ -211,7 +213,7 @@ public class JobTests
     public void SpriteTakesTheViewsCycleAndStepsWhileMoving()
     {
         var guy = Landed();
-        var anim = Get("GuySprite").GetComponent<ChangeSpriteOrientation>();
+        var anim = Sprite;
         var look = Get("GuySprite").GetComponent<Renderer>().material;
         Engine.Step(10);
         Assert.Same(anim.walkBack, anim.currentAnim);
@@ -230,7 +232,7 @@ public class JobTests
     public void SideCyclesRunFasterAndElectrocutedOverridesTheView()
     {
         var guy = Landed();
-        var anim = Get("GuySprite").GetComponent<ChangeSpriteOrientation>();
+        var anim = Sprite;
         int Advances()
         {
             int count = 0;
@@ -255,7 +257,7 @@ public class JobTests
     public void EnteringATriggerFreezesTheSpriteOnItsIdleFrame()
     {
         var guy = Landed();
-        var anim = Get("GuySprite").GetComponent<ChangeSpriteOrientation>();
+        var anim = Sprite;
         guy.moving = true;
         Engine.Step(10);
         var trigger = new GameObject("Trigger").AddComponent<BoxCollider>();
@@ -358,7 +360,7 @@ public class JobTests
     {
         Scene();
         Engine.Step(2);
-        var tufts = UnityEngine.Object.FindObjectsOfType<Touffe>();
+        var tufts = All<Touffe>();
         Assert.Equal(7 * 4, tufts.Length);
         foreach (var corner in new[] { new Vector3(4, 0, 6), new Vector3(-4, 0, 6), new Vector3(4, 0, -6), new Vector3(-4, 0, -6) })
             Assert.Contains(tufts, t => Vector3.Distance(t.transform.position, corner) < 0.01f);
@@ -368,22 +370,21 @@ public class JobTests
     public void PatchesGoUngrownOnceTheRockIsPastAndGrownWithTheirTuftsBeyond40()
     {
         Landed();
-        int Count<T>() where T : Component => UnityEngine.Object.FindObjectsOfType<T>().Length;
-        Assert.Equal(15, Count<Sol>());
+        Assert.Equal(15, All<Sol>().Length);
         Put("Roche", new Vector3(-1, 1, 20));
         Engine.Step(2);
-        Assert.Equal(7, Count<Sol>());
+        Assert.Equal(7, All<Sol>().Length);
         Put("GuyCube", new Vector3(25, 0.5f, 0));
         Engine.Step(2);
-        Assert.Equal(5, Count<Sol>());
-        Assert.Equal(5 * 4, Count<Touffe>());
+        Assert.Equal(5, All<Sol>().Length);
+        Assert.Equal(5 * 4, All<Touffe>().Length);
     }
 
     [Fact]
     public void TuftsTakeATextureFaceTheCameraUprightAndSleepFarFromGuyAndRock()
     {
         Landed();
-        var tufts = UnityEngine.Object.FindObjectsOfType<Touffe>();
+        var tufts = All<Touffe>();
         Assert.All(tufts, t => Assert.Contains(t.TouffeMesh.material.mainTexture, t.TouffeTextures));
         Assert.True(tufts.Select(t => t.TouffeMesh.material.mainTexture).Distinct().Count() > 1);
         var near = tufts.First(t => t.transform.position.x == 4);
