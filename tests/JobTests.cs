@@ -67,6 +67,7 @@ public class JobTests
         UnityEngine.Random.InitState(1); // fixes the walks' random points
         var guy = Landed();
         Assert.Equal(0.5f, guy.transform.position.y, 2);
+        Put("GuyCube", guy.transform.position + Vector3.up); // a bounce lands him again
         Assert.InRange(Until(() => guy.moving), 149, 151);
         var start = guy.transform.position;
         Until(() => !guy.moving);

@@ -104,6 +104,7 @@ public class MoveAround : MonoBehaviour
         // collisions do nothing.
         if (!ProgramStarted)
         {
+            ProgramStarted = true;
             GetComponent<AudioSource>().Play();
             yield return new WaitForSeconds(3);
             StartCoroutine(PierreQuiRoule());
