@@ -1,6 +1,6 @@
 using UnityEngine;
 
-public partial class BouleQuiTourne : MonoBehaviour
+public class BouleQuiTourne : MonoBehaviour
 {
     public float force;
 

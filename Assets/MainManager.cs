@@ -1,7 +1,7 @@
 using UnityEngine;
 using UnityEngine.SceneManagement;
 
-public partial class MainManager : MonoBehaviour
+public class MainManager : MonoBehaviour
 {
     bool fadein = false;
     bool fadeout = false;

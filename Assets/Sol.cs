@@ -1,6 +1,6 @@
 using UnityEngine;
 
-public partial class Sol : MonoBehaviour
+public class Sol : MonoBehaviour
 {
     MeshFilter terrain;
     bool generated = false;

@@ -1,6 +1,6 @@
 using UnityEngine;
 
-public partial class Touffe : MonoBehaviour
+public class Touffe : MonoBehaviour
 {
     Transform ImportantObject;
     Transform ImportantObject2;
