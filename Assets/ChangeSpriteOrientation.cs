@@ -41,7 +41,7 @@ public class ChangeSpriteOrientation : MonoBehaviour
     {
         // Runs for the life of the object; each pass waits, advances a frame, then applies the
         // texture.
-        while (1 == 1)
+        while (true)
         {
 
 
@@ -107,7 +107,7 @@ public class ChangeSpriteOrientation : MonoBehaviour
 
     public virtual void HandleFootstepAudio()
     {
-        AudioSource aud = (AudioSource)gameObject.GetComponent(typeof(AudioSource));
+        AudioSource aud = GetComponent<AudioSource>();
         int soundIndex;
         // Index 4 needs at least five footstep clips. Random.Range with ints excludes the upper
         // bound, so the last clip is never picked otherwise.

@@ -47,14 +47,12 @@ public class Sol : MonoBehaviour
     {
         Vertices = terrain.mesh.vertices;
 
-        int j = 0;
         foreach(Vector3 vertex in Vertices)
         {
             Transform obj = Instantiate<Transform>(touffe, vertex, transform.rotation);
             // worldPositionStays false treats the vertex as a local position, so each tuft sits on
             // its own mesh vertex.
             obj.SetParent(transform, false);
-            j += 1;
         }
         generated = true;
     }

@@ -25,7 +25,7 @@ public class Touffe : MonoBehaviour
         if (on)
         {
             // Passing world up keeps the tuft upright while it turns toward the camera.
-            transform.LookAt(Camera.main.transform, new Vector3(0,1,0));
+            transform.LookAt(Camera.main.transform, Vector3.up);
             // Hides only when both guy and the rock are beyond AwakeDistance.
             if(Vector3.Distance(transform.position, ImportantObject.position) > AwakeDistance && Vector3.Distance(transform.position, ImportantObject2.position) > AwakeDistance)
             {

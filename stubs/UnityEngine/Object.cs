@@ -89,7 +89,6 @@ namespace UnityEngine
         }
 
         public T GetComponent<T>() => components.OfType<T>().FirstOrDefault();
-        public Component GetComponent(Type type) => components.FirstOrDefault(type.IsInstanceOfType);
         public static GameObject Find(string name) => Engine.scene.FirstOrDefault(g => g.Live && g.name == name);
 
         internal void Remove()
