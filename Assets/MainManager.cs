@@ -45,8 +45,8 @@ public class MainManager : MonoBehaviour
         // finale keeps the title from being spawned again on later frames.
         if(guy.position.y < -40 && !finale)
         {
-            Transform temp = Instantiate<Transform>(TitleObject, guy.position, TitleObject.rotation);
-            temp.position += new Vector3(0, -20, 10);
+            Transform title = Instantiate<Transform>(TitleObject, guy.position, TitleObject.rotation);
+            title.position += new Vector3(0, -20, 10);
             finale = true;
             fadeout = true;
             // The ball reads this to fade its sound with the scene.

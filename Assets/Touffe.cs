@@ -2,8 +2,8 @@ using UnityEngine;
 
 public class Touffe : MonoBehaviour
 {
-    Transform ImportantObject;
-    Transform ImportantObject2;
+    Transform guy;
+    Transform roche;
     public Texture2D[] TouffeTextures;
     public Renderer TouffeMesh;
     bool on = true;
@@ -12,11 +12,11 @@ public class Touffe : MonoBehaviour
     // Start is called before the first frame update
     void Start()
     {
-        ImportantObject = GameObject.Find("GuyCube").transform;
-        ImportantObject2 = GameObject.Find("Roche").transform;
+        guy = GameObject.Find("GuyCube").transform;
+        roche = GameObject.Find("Roche").transform;
         // Picks an index from 0 to Length-1; the end values are half as likely as the middle ones.
-        int tempTextureIndex = Mathf.RoundToInt(Random.value * (TouffeTextures.Length-1));
-        TouffeMesh.material.mainTexture = TouffeTextures[tempTextureIndex];
+        int textureIndex = Mathf.RoundToInt(Random.value * (TouffeTextures.Length-1));
+        TouffeMesh.material.mainTexture = TouffeTextures[textureIndex];
     }
 
     // Update is called once per frame
@@ -27,7 +27,7 @@ public class Touffe : MonoBehaviour
             // Passing world up keeps the tuft upright while it turns toward the camera.
             transform.LookAt(Camera.main.transform, Vector3.up);
             // Hides only when both guy and the rock are beyond AwakeDistance.
-            if(Vector3.Distance(transform.position, ImportantObject.position) > AwakeDistance && Vector3.Distance(transform.position, ImportantObject2.position) > AwakeDistance)
+            if(Vector3.Distance(transform.position, guy.position) > AwakeDistance && Vector3.Distance(transform.position, roche.position) > AwakeDistance)
             {
                 on = false;
                 TouffeMesh.enabled = false;
@@ -36,7 +36,7 @@ public class Touffe : MonoBehaviour
         else
         {
             // Shows again when either one comes within AwakeDistance.
-            if(Vector3.Distance(transform.position, ImportantObject.position) < AwakeDistance || Vector3.Distance(transform.position, ImportantObject2.position) < AwakeDistance)
+            if(Vector3.Distance(transform.position, guy.position) < AwakeDistance || Vector3.Distance(transform.position, roche.position) < AwakeDistance)
             {
                 on = true;
                 TouffeMesh.enabled = true;
