@@ -1,4 +1,4 @@
-// The start: does the host's part for the scripts. It builds the scene that they expect (art and
+// Does the host's part for the scripts. It builds the scene that they expect (art and
 // sounds are blank placeholders), registers it as build index 0, feeds the clicks given as
 // FRAME:X:Y, runs frames on the stand-in engine (stubs/UnityEngine) and prints what happens.
 using System;

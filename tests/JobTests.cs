@@ -1,4 +1,4 @@
-// One test for each job in shared/JOBS.md, then tests of the rules they rest on; each runs the
+// One test for each thing the game does, then tests of the rules they rest on; each runs the
 // scripts in the example's scene (Game.Build) on the stand-in engine, from an empty scene.
 using System.Linq;
 using UnityEngine;
